@@ -72,7 +72,7 @@ public class Tests {
     [Fact]
     public void GetValueInRangeRemapsLinearly() {
         BuildScene(4);
-        Assert.Equal(50, Bomb.GetValueInRange(5, 0, 10, 0, 100));
+        Assert.Equal(150, Bomb.GetValueInRange(6, 2, 10, 100, 200));
     }
 
     [Fact]
