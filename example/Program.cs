@@ -68,10 +68,13 @@ public static class Program {
     /// </summary>
     public static void Main(string[] args) {
         BuildScene(args.Length > 0 ? int.Parse(args[0]) : 4);
-        for (int frame = 0; frame % 10 != 1 || Cats.Count(c => !c.Appearance.IsDead) > 1; frame++) {
+        for (int frame = 0; ; frame++) {
             Engine.Step(0.1f);
-            if (frame % 10 == 0)
-                System.Console.WriteLine($"{Time.time:0.0}s: bomb shows {Bomb.GetComponentInChildren<Text>().text} over {Bomb.Owner.name}; portraits {string.Join(" ", Portraits.Select(p => p.sprite.name))}");
+            if (frame % 10 != 0)
+                continue;
+            System.Console.WriteLine($"{Time.time:0.0}s: bomb shows {Bomb.GetComponentInChildren<Text>().text} over {Bomb.Owner.name}; portraits {string.Join(" ", Portraits.Select(p => p.sprite.name))}");
+            if (Cats.Count(c => !c.Appearance.IsDead) <= 1)
+                return;
         }
     }
 
