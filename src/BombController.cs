@@ -136,8 +136,8 @@ public class BombController : MonoBehaviour {
         run = false;
     }
 
-    public void ToggleGraphics(bool toogle) {
-        GetComponent<SpriteRenderer>().enabled = toogle;
-        GetComponentInChildren<Canvas>().enabled = toogle;
+    public void ToggleGraphics(bool toggle) {
+        GetComponent<SpriteRenderer>().enabled = toggle;
+        GetComponentInChildren<Canvas>().enabled = toggle;
     }
 }
