@@ -101,9 +101,8 @@ public class BombController : MonoBehaviour {
     /// Linear remap, e.g. 5 from 0..10 into 0..100 gives 50. Equal source bounds divide by zero.
     /// </summary>
     public float GetValueInRange(float value, float myMinRange, float myMaxRange, float newMinRange, float newMaxRange) {
-        float newValue = ((value - myMinRange) * (newMaxRange - newMinRange))
-                         / (myMaxRange - myMinRange) + newMinRange;
-        return newValue;
+        return ((value - myMinRange) * (newMaxRange - newMinRange))
+               / (myMaxRange - myMinRange) + newMinRange;
     }
 
     public void Transfer(Transform newOwner) {
